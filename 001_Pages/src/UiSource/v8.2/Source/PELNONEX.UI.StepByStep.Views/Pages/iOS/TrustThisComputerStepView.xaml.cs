@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace StepByStepView.Pages.iOS
+{
+    public partial class TrustThisComputerStepView : UserControl
+    {
+        public TrustThisComputerStepView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace StepByStepViewModel.Interfaces
+{
+    public interface IStepFactory
+    {
+        List<IStep> CreateSteps();
+    }
+}

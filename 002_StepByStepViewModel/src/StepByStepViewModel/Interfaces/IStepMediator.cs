@@ -1,0 +1,7 @@
+namespace StepByStepViewModel.Interfaces
+{
+    public interface IStepMediator
+    {
+        void NotifyStatus(StepStatus status, IStep theStep);
+    }
+}

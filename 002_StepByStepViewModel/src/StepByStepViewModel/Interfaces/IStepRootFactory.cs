@@ -1,0 +1,9 @@
+using StepByStepViewModel.Steps.Connection;	
+
+namespace StepByStepViewModel.Interfaces
+{
+    public interface IStepRootFactory : IStepFactory
+    {
+        DeviceConnectionController Controller { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace StepByStepViewModel.Interfaces
+{
+    public enum StepStatus
+    {
+        Completed,
+        NeedsAttention,
+        ConnectedDeviceChanged,
+        Done,
+        Aborted,
+        Changed
+    }
+}

@@ -1,0 +1,9 @@
+using Shared.Interfaces.DeviceConnection;
+
+namespace StepByStepViewModel.Steps.Connection
+{
+    public interface ITargetProvider
+    {
+        IConnectedDevice GetTarget();
+    }
+}

@@ -1,0 +1,7 @@
+namespace StepByStepViewModel.Steps
+{
+    public interface IAbortable
+    {
+        void OnAborted();
+    }
+}
