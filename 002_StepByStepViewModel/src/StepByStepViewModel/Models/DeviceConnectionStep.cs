@@ -8,7 +8,6 @@ namespace StepByStepViewModel.Models
 {
     public abstract class DeviceConnectionStep : Step, IDeviceConnectionStep, IStep
     {
-        private bool _polls;
         protected bool _isPolling;
         public abstract bool MeetsCondition(IConnectedDevice device);
 
@@ -35,7 +34,7 @@ namespace StepByStepViewModel.Models
 
         public void SetPolling(bool polls)
         {
-            _polls = polls;
+            _isPolling = polls;
         }
 
         public bool IsPolling()

@@ -1,6 +1,6 @@
 namespace StepByStepViewModel.StepSelections
 {
-    public static class Enums
+    namespace Enums
     {
         public enum UserSelection
         {

@@ -1,4 +1,3 @@
-using BasicDeviceExtractor.StepByStep.Models.Connection;
 using Xry8;
 
 namespace StepByStepViewModel.Steps.Connection

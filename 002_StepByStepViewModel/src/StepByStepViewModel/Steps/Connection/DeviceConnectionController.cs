@@ -1,5 +1,4 @@
 using Shared.DeviceExtraction.Interfaces;
-using Shared.Exceptions;
 using Shared.Interfaces;
 using Shared.Interfaces.DeviceConnection;
 using Shared.Interfaces.StepByStep.Connection;

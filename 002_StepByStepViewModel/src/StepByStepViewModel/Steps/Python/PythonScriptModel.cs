@@ -24,8 +24,8 @@ namespace StepByStepViewModel.Steps.Python
             Description = description;
             Path = path;
             IsLegacy = isLegacy;
-            Selected = selected;
             SavedOrderIndex = savedIndex;
+            Selected = selected;
 
             SelectedCommand = new RelayCommand(x => Selected = !Selected);
             UpInListCommand = new RelayCommand((x) => OnUpInList());

@@ -6,8 +6,6 @@ using Shared.Common;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Collections.Generic;
-using Xry.Connections;
-using StepByStepViewModel.Controls.AdvancedExtraction;
 using Shared.Commands;
 
 namespace StepByStepViewModel.Steps.Python

@@ -1,7 +1,6 @@
 using Shared.Common;
 using StepByStepViewModel.Interfaces;
 using StepByStepViewModel.Models;
-using StepByStepViewModel.Steps.AdvancedExtraction;
 
 namespace StepByStepViewModel.Steps.Python
 {

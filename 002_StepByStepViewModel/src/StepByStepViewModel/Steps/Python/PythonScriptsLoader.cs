@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using StepByStepViewModel.Controls.AdvancedExtraction;
 using StepByStepViewModel.Interfaces;
-using StepByStepViewModel.Steps.AdvancedExtraction;
 using System.Linq;
 using Microsoft.Win32;
 using Xry8;
-using Xry.Connections;
 
 namespace StepByStepViewModel.Steps.Python
 {

@@ -1,4 +1,4 @@
-using PortableDevices;
+using Xry.PortableDevices;
 using Shared.Commands;
 using Shared.Helpers;
 using StepByStepViewModel.Interfaces;

@@ -4,8 +4,6 @@ using System.Windows.Media;
 
 using Shared.Common;
 using StepByStepViewModel;
-using Xry.UI;
-using Xry.UI.Controls;
 
 namespace StepByStepViewModel.Steps.Witness
 {

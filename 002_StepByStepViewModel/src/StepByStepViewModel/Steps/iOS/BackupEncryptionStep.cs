@@ -1,11 +1,6 @@
-using BasicDeviceExtractor.StepByStep.Models.Connection;
 using Xry8;
 using StepByStepViewModel.Models;
-using StepByStepViewModel.Models.Connection;
 using Soltatec.Translation;
-using StepByStepViewModel.Models.ViewModels;
-using LazyExtraction.Interfaces;
-using Xry.Connections;
 using StepByStepViewModel.StepSelections.Enums;
 
 namespace StepByStepViewModel.Steps.iOS
@@ -24,7 +19,7 @@ namespace StepByStepViewModel.Steps.iOS
             {
                 InformationHeader = LocalizedStrings.Step_ITunesBackupEncryptionSetup_Name,
                 InformationContent = LocalizedStrings.Step_ITunesBackupEncryptionSetup_Info,
-                EncryptionBackupOption = enableBackEncryption ? EncryptionBackupOption.Enabled : EncryptionBackupOption.Disbaled
+                EncryptionBackupOption = enableBackEncryption ? EncryptionBackupOption.EnableBackupEncryption : EncryptionBackupOption.DoNotEnableBackupEncryption
             };
         }
     }

@@ -10,7 +10,6 @@ using System;
 using System.Windows.Input;
 using StepByStepViewModel.Interfaces;
 using StepByStepViewModel.Models;
-using Shared.DeviceExtraction.Infrastructure;
 using Shared.Interfaces;
 
 namespace StepByStepViewModel.Steps.Connection

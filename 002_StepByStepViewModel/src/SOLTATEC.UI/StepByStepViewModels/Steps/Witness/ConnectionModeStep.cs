@@ -2,7 +2,6 @@ using Soltatec.Translation;
 using Shared.Commands;
 using Shared.Interfaces;
 using Shared.Interfaces.DeviceConnection;
-using StepByStepViewModel.Attributes;
 using StepByStepViewModel.Interfaces;
 using StepByStepViewModel.Models;
 using StepByStepViewModel.Steps.Connection;
