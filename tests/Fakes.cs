@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Shared.DeviceExtraction.Interfaces;
 using Shared.Interfaces;
+using Shared.Interfaces.DeviceConnection;
+using Shared.Interfaces.Dialogs;
+using StepByStepViewModel.Models;
 using StepByStepViewModel.Interfaces;
 using StepByStepViewModel.Steps;
 using StepByStepViewModel.Steps.Connection;
@@ -68,5 +72,41 @@ namespace Xry.UI.Tests
         }
 
         public void Next() => Root.NavigationHost.NextCommand.Execute(null);
+    }
+
+    class Device : IConnectedDevice
+    {
+        public string UniqueId { get; set; }
+        public string LocationId { get; set; }
+        public List<Xry8.DeviceProfile> MatchingProfiles { get; set; } = new List<Xry8.DeviceProfile>();
+        public DateTime ConnectDateTime { get; set; }
+        public bool IsUsbDebuggingActive { get; set; }
+        public bool Equals(IConnectedDevice other) => UniqueId == other.UniqueId;
+    }
+
+    // A step that knows the target device, as the connection step does for the wizard.
+    class TargetStep : Step, ITargetProvider
+    {
+        public IConnectedDevice Device;
+        public TargetStep() { IsStepVisible = true; }
+        public IConnectedDevice GetTarget() => Device;
+    }
+
+    class MessageBoxes : IShowMessageBoxService
+    {
+        public bool Answer;
+        public int Shown;
+        public int Closed;
+        public bool ShowOkCancelMessage(string message, string header) { Shown++; return Answer; }
+        public void CloseOpenMessageBoxIfAny() => Closed++;
+    }
+
+    class ExtractionInitializer : IExtractionInitializer
+    {
+        public readonly List<Guid> Profiles = new List<Guid>();
+        public string GetSelectedDeviceModel() => null;
+        public void InitializeDeviceExtraction(string uniqueId, bool restart) { }
+        public void ResetDeviceSelection() { }
+        public void SetCurrentDeviceInfo(Guid profileGuid) => Profiles.Add(profileGuid);
     }
 }
