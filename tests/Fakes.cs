@@ -109,4 +109,24 @@ namespace Xry.UI.Tests
         public void ResetDeviceSelection() { }
         public void SetCurrentDeviceInfo(Guid profileGuid) => Profiles.Add(profileGuid);
     }
+
+    class PreScan : Xry8.IPreScanService
+    {
+        public event EventHandler StateChanged;
+        public bool IsActiveOrCompleted { get; set; }
+        public bool IsCompleted { get; set; }
+        public Xry8.PreScanModel Model { get; set; }
+        public void Change() => StateChanged?.Invoke(this, EventArgs.Empty);
+    }
+
+    class AppLoader : ISelectableItemLoader<ItemModel>
+    {
+        public List<ItemModel> GetItems() => new List<ItemModel>
+        {
+            new ItemModel("Chat", new[] { "com.chat" }, null),
+            new ItemModel("Maps", new[] { "com.maps", "com.maps.data" }, null),
+            new ItemModel("Mail", new[] { "com.mail" }, null),
+            new ItemModel("Notes", null, null),
+        };
+    }
 }
