@@ -17,13 +17,19 @@ namespace Xry.UI.Tests
         static PreScan Scanning(params string[] installed) =>
             new PreScan { IsActiveOrCompleted = true, Model = new PreScanModel { Apps = installed.ToList() } };
 
-        [Fact]
-        public void DowngradeAllWalksTheInfoAndTheListAndHandsOverEveryApp()
+        static (Wizard wizard, AppsDowngradeSelectStep list, AppsDowngradeSetupStep setup) Downgrade(UserSelection selection)
         {
             var wizard = new Wizard();
             var list = new AppsDowngradeSelectStep(wizard.Root, new AppLoader(), null);
-            var setup = new AppsDowngradeSetupStep(wizard.Root, list, UserSelection.All, true);
+            var setup = new AppsDowngradeSetupStep(wizard.Root, list, selection, true);
             wizard.Start(setup);
+            return (wizard, list, setup);
+        }
+
+        [Fact]
+        public void DowngradeAllWalksTheInfoAndTheListAndHandsOverEveryApp()
+        {
+            var (wizard, list, setup) = Downgrade(UserSelection.All);
 
             wizard.Next();
             Assert.Same(setup.DowngradeInfo, wizard.Root.CurrentStep);
@@ -39,10 +45,7 @@ namespace Xry.UI.Tests
         [Fact]
         public void DoNotDowngradeGoesBackToTheSetupAndHandsOverNoApps()
         {
-            var wizard = new Wizard();
-            var list = new AppsDowngradeSelectStep(wizard.Root, new AppLoader(), null);
-            var setup = new AppsDowngradeSetupStep(wizard.Root, list, UserSelection.Some, true);
-            wizard.Start(setup);
+            var (wizard, _, setup) = Downgrade(UserSelection.Some);
             wizard.Next();
 
             wizard.Root.NavigationHost.AbortCommand.Execute(null);
