@@ -27,9 +27,9 @@ namespace Xry.UI.Tests
         }
 
         [Fact]
-        public void DowngradeAllWalksTheInfoAndTheListAndHandsOverEveryApp()
+        public void DowngradeSomeWalksTheInfoAndTheListAndHandsOverTheTickedApps()
         {
-            var (wizard, list, setup) = Downgrade(UserSelection.All);
+            var (wizard, list, setup) = Downgrade(UserSelection.Some);
 
             wizard.Next();
             Assert.Same(setup.DowngradeInfo, wizard.Root.CurrentStep);
@@ -37,8 +37,10 @@ namespace Xry.UI.Tests
             Assert.Same(list, wizard.Root.CurrentStep);
             Assert.Equal(AllApps, Shown(list));
 
+            list.Multi.SelectableItems[0].Selected = true;
+            list.Multi.SelectableItems[2].Selected = true;
             wizard.Next();
-            Assert.Equal(AllApps, wizard.Extraction.AppsToDowngrade);
+            Assert.Equal(new[] { "Chat", "Mail" }, wizard.Extraction.AppsToDowngrade);
             Assert.Equal(StepsResult.Result.Complete, wizard.Navigation.Result.TheResult);
         }
 
@@ -67,15 +69,20 @@ namespace Xry.UI.Tests
             var decode = new AppsDecodeSetupStep(wizard.Root, decodeList, UserSelection.Some, true);
             wizard.Start(downgrade, decode);
             Assert.True(downgrade.DowngradeInfo.IsStepVisible);
+            Assert.True(downgradeList.IsStepVisible);
+            Assert.True(decodeList.IsStepVisible);
+
+            downgrade.Selection = UserSelection.All;
+            decode.Selection = UserSelection.All;
+            Assert.True(downgrade.DowngradeInfo.IsStepVisible);
             Assert.False(downgradeList.IsStepVisible);
             Assert.False(decodeList.IsStepVisible);
 
             downgrade.Selection = UserSelection.None;
-            decode.Selection = UserSelection.All;
             Assert.False(downgrade.DowngradeInfo.IsStepVisible);
-            Assert.True(decodeList.IsStepVisible);
+            Assert.False(downgradeList.IsStepVisible);
 
-            var hidden = new AppsDecodeSetupStep(wizard.Root, new AppsDecodeSelectionStep(wizard.Root, new AppLoader(), false, null), UserSelection.All, false);
+            var hidden = new AppsDecodeSetupStep(wizard.Root, new AppsDecodeSelectionStep(wizard.Root, new AppLoader(), false, null), UserSelection.Some, false);
             Assert.False(hidden.Children[0].IsStepVisible);
         }
 
@@ -84,12 +91,20 @@ namespace Xry.UI.Tests
         {
             var wizard = new Wizard();
             var licensed = new AppsDecodeSelectionStep(wizard.Root, new AppLoader(), true, null);
-            wizard.Start(new AppsDecodeSetupStep(wizard.Root, licensed, UserSelection.All, true));
+            wizard.Start(new AppsDecodeSetupStep(wizard.Root, licensed, UserSelection.Some, true));
 
             wizard.Next();
             Assert.Equal(new[] { "Deleted SQL Data" }.Concat(AllApps), Shown(licensed));
+            licensed.Multi.SelectableItems[0].Selected = true;
+            licensed.Multi.SelectableItems[3].Selected = true;
             wizard.Next();
-            Assert.Equal(new[] { "Deleted SQL Data" }.Concat(AllApps), wizard.Extraction.AppsToDecode);
+            Assert.Equal(new[] { "Deleted SQL Data", "Mail" }, wizard.Extraction.AppsToDecode);
+
+            var all = new Wizard();
+            all.Start(new AppsDecodeSetupStep(all.Root, new AppsDecodeSelectionStep(all.Root, new AppLoader(), true, null), UserSelection.All, true));
+            all.Next();
+            Assert.Equal(new[] { "Deleted SQL Data" }.Concat(AllApps), all.Extraction.AppsToDecode);
+            Assert.Equal(StepsResult.Result.Complete, all.Navigation.Result.TheResult);
 
             var unlicensed = new AppsDecodeSelectionStep(wizard.Root, new AppLoader(), false, null) { IsStepVisible = true };
             new Wizard().Start(unlicensed);
@@ -101,8 +116,9 @@ namespace Xry.UI.Tests
         {
             var wizard = new Wizard();
             var preScan = Scanning("com.chat", "com.maps.data");
-            var list = new AppsDecodeSelectionStep(wizard.Root, new AppLoader(), false, preScan) { IsStepVisible = true, UserSelection = UserSelection.Some };
-            wizard.Start(list);
+            var list = new AppsDecodeSelectionStep(wizard.Root, new AppLoader(), false, preScan);
+            wizard.Start(new AppsDecodeSetupStep(wizard.Root, list, UserSelection.Some, true));
+            wizard.Next();
             Assert.Equal(new[] { "Uninstalled apps", "Chat", "Maps" }, Shown(list));
             Assert.True(list.IsPreScanning);
             Assert.False(list.ShowNext);

@@ -33,7 +33,7 @@ namespace StepByStepViewModel.Steps
 
 		public override void OnChoiceChanged(UserSelection newValue)
 		{
-			_child.IsStepVisible = ((newValue == UserSelection.All) && IsStepVisible);
+			_child.IsStepVisible = ((newValue == UserSelection.Some) && IsStepVisible);
 			_child.UserSelection = newValue;
 		}
 	}

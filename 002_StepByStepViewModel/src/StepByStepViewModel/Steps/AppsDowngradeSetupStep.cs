@@ -38,7 +38,7 @@ namespace StepByStepViewModel.Steps
 
 		public override void OnChoiceChanged(UserSelection newValue)
 		{
-			_downgradeSelection.IsStepVisible = ((newValue == UserSelection.All) && IsStepVisible);
+			_downgradeSelection.IsStepVisible = ((newValue == UserSelection.Some) && IsStepVisible);
 			_infoStep.IsStepVisible = ((newValue != UserSelection.None) && IsStepVisible);
 			_downgradeSelection.UserSelection = newValue;
 		}
