@@ -62,12 +62,13 @@ namespace Xry.UI.Tests
             var beta = Script("XRY Python Scripts", "b.py", "Beta");
             var gamma = Script("XRY Python Scripts", "c.py", "Gamma");
             Script("XRY Python Scripts", "plain.py", null);
+            File.WriteAllText(Path.Combine(_home, "XRY Python Scripts", "first.py"), "__description__ = \"First\"\n");
             Save("Python Scripts", "Old");
             Save("Xry Python Scripts", "Gamma", "Alpha");
             var wizard = new Wizard();
             var (select, order) = Load(wizard.Root);
             wizard.Start(select);
-            Assert.Equal(new[] { "a.py", "b.py", "c.py", "old.py" }, select.Items.Select(x => x.Name));
+            Assert.Equal(new[] { "a.py", "b.py", "c.py", "first.py", "old.py" }, select.Items.Select(x => x.Name));
 
             select.Items[1].SelectedCommand.Execute(null);
             wizard.Next();

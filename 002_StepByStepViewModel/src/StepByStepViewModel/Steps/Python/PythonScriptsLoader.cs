@@ -102,7 +102,7 @@ namespace StepByStepViewModel.Steps.Python
             string descriptionField = "";
             try
             {
-                string line = reader.ReadLine();
+                string line = "";
                 while (line != null)
                 {
                     line = reader.ReadLine();
