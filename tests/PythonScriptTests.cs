@@ -84,6 +84,21 @@ namespace Xry.UI.Tests
         }
 
         [Fact]
+        public void ADescriptionKeepsItsEqualsSignsAndAnUnreadableScriptIsSkipped()
+        {
+            Script("XRY Python Scripts", "eq.py", "Size = 2");
+            var locked = Script("XRY Python Scripts", "locked.py", "Locked");
+            Save("Xry Python Scripts", "Size = 2");
+            using (new FileStream(locked, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                var (select, _) = Load(new Wizard().Root);
+                var script = Assert.Single(select.Items);
+                Assert.Equal("Size = 2", script.Description.Trim());
+                Assert.True(script.Selected);
+            }
+        }
+
+        [Fact]
         public void ASavedOrderComesBackAsItWasSaved()
         {
             Script("XRY Python Scripts", "a.py", "A");

@@ -98,17 +98,18 @@ namespace StepByStepViewModel.Steps.Python
 
         private string ReadPythonDescriptionField(string fileName)
         {
-            StreamReader reader = new StreamReader(fileName);
+            StreamReader reader = null;
             string descriptionField = "";
             try
             {
+                reader = new StreamReader(fileName);
                 string line = "";
                 while (line != null)
                 {
                     line = reader.ReadLine();
                     if (line != null)
                     {
-                        string[] parts = line.Split('=');
+                        string[] parts = line.Split(new[] { '=' }, 2);
                         if (parts.Length > 1)
                         {
                             if (parts[0].Trim().Equals(descriptionTag, StringComparison.OrdinalIgnoreCase))
@@ -123,7 +124,7 @@ namespace StepByStepViewModel.Steps.Python
             catch (Exception) { }
             finally
             {
-                reader.Close();
+                reader?.Close();
             }
 
             return descriptionField;
