@@ -98,7 +98,10 @@ namespace StepByStepViewModel.Steps.Connection
                     {
                         s.IsStepVisible = s.VisibleOnlyWhenNeeded ? s.NeedsAction(CurrentDevice) : true;
                     }
-                    _activeStep = s;
+                    if (_activeStep == null || _activeStep.MeetsCondition(CurrentDevice))
+                    {
+                        _activeStep = s;
+                    }
                 }
             }
             else
@@ -235,11 +238,11 @@ namespace StepByStepViewModel.Steps.Connection
         private void StartPollingForCompletion(IDeviceConnectionStep step)
         {
             _cancelSrc?.Cancel();
-            _cancelSrc = new CancellationTokenSource();
+            var cancelSrc = _cancelSrc = new CancellationTokenSource();
 
             var task = Task.Run(() =>
             {
-                while (!_cancelSrc.IsCancellationRequested)
+                while (!cancelSrc.IsCancellationRequested)
                 {
                     System.Threading.Thread.Sleep(1000);
                     Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
@@ -247,11 +250,11 @@ namespace StepByStepViewModel.Steps.Connection
                         if (!step.IsCompleted() && step.MeetsCondition(_stepRoot.CurrentDevice))
                         {
                             step.SetComplete(true, step.IsActive());
-                            _cancelSrc.Cancel();
+                            cancelSrc.Cancel();
                         }
                     }));
                 }
-            }, _cancelSrc.Token);
+            }, cancelSrc.Token);
         }
 
         public void OnDevicesConnected(IConnectedDevice[] devices)
