@@ -35,6 +35,7 @@ namespace Soltatec.Translation
         public static string Step_UsbDebugging_Name => "Activate USB Debugging";
         public static string Step_WitnessConnectionMode_Name => "Connection Mode";
         public static string Step_WitnessConnectionMode_Title => "Connect the Device";
+        public static string Step_WitnessFileSelection_CopyFailed => "Some files could not be copied from the device. Go back and try again.";
         public static string Step_WitnessFileSelection_Name => "File Selection";
     }
 }

@@ -584,9 +584,15 @@ namespace StepByStepViewModel.Steps.Witness
                     {
                         IPortableDevice portableDevice = WitnessDevice.Create(_portableDeviceId());
                         portableDevice.Connect();
-                        PortableDeviceFile file = new PortableDeviceFile(item.Id, item.NameAndType, item.SizeInBytes, item.ModifiedDateTime, item.CreationDateTime);
-                        byteArray = portableDevice.DownloadFileToStream(file);
-                        portableDevice.Disconnect();
+                        try
+                        {
+                            PortableDeviceFile file = new PortableDeviceFile(item.Id, item.NameAndType, item.SizeInBytes, item.ModifiedDateTime, item.CreationDateTime);
+                            byteArray = portableDevice.DownloadFileToStream(file);
+                        }
+                        finally
+                        {
+                            portableDevice.Disconnect();
+                        }
                     }
                     catch
                     {
@@ -625,9 +631,15 @@ namespace StepByStepViewModel.Steps.Witness
                         CreateFileSelectionDataFolder();
                         IPortableDevice portableDevice = WitnessDevice.Create(_portableDeviceId());
                         portableDevice.Connect();
-                        PortableDeviceFile file = new PortableDeviceFile(item.Id, item.NameAndType, item.SizeInBytes, item.ModifiedDateTime, item.CreationDateTime);
-                        portableDevice.DownloadFile(file, tmpFolder, CanDownloadPreview);
-                        portableDevice.Disconnect();
+                        try
+                        {
+                            PortableDeviceFile file = new PortableDeviceFile(item.Id, item.NameAndType, item.SizeInBytes, item.ModifiedDateTime, item.CreationDateTime);
+                            portableDevice.DownloadFile(file, tmpFolder, CanDownloadPreview);
+                        }
+                        finally
+                        {
+                            portableDevice.Disconnect();
+                        }
                     }
                     catch
                     {
@@ -735,6 +747,7 @@ namespace StepByStepViewModel.Steps.Witness
 
             ResetFileSelectionDataFolder();
 
+            bool copyFailed = false;
             foreach (var item in SelectedItems.ToList())
             {
                 BackgroundActionExecuter.Instance.Add(() =>
@@ -756,13 +769,20 @@ namespace StepByStepViewModel.Steps.Witness
 
                         IPortableDevice portableDevice = WitnessDevice.Create(_portableDeviceId());
                         portableDevice.Connect();
-                        PortableDeviceFile file = new PortableDeviceFile(item.Id, name, item.SizeInBytes, item.ModifiedDateTime, item.CreationDateTime);
-                        portableDevice.DownloadFile(file, folder, CanDownloadCopy);
-                        portableDevice.Disconnect();
+                        try
+                        {
+                            PortableDeviceFile file = new PortableDeviceFile(item.Id, name, item.SizeInBytes, item.ModifiedDateTime, item.CreationDateTime);
+                            portableDevice.DownloadFile(file, folder, CanDownloadCopy);
+                        }
+                        finally
+                        {
+                            portableDevice.Disconnect();
+                        }
                         SetFileTimes($"{folder}\\{name}", item.CreationDateTime, item.ModifiedDateTime);
                     }
                     catch (Exception)
                     {
+                        copyFailed = true;
                     }
                 });
             }
@@ -771,6 +791,11 @@ namespace StepByStepViewModel.Steps.Witness
             {
                 Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() =>
                                                            {
+                                                               if (copyFailed)
+                                                               {
+                                                                   CopyStatusText = Soltatec.Translation.LocalizedStrings.Step_WitnessFileSelection_CopyFailed;
+                                                                   return;
+                                                               }
                                                                completed();
                                                            }));
             });

@@ -78,8 +78,14 @@ namespace StepByStepViewModel.Steps.Witness
 
                     var device = WitnessDevice.Create(devName);
                     device.Connect();
-                    isConPortDev = device.GetContent().Files.Count > 0;
-                    device.Disconnect();
+                    try
+                    {
+                        isConPortDev = device.GetContent().Files.Count > 0;
+                    }
+                    finally
+                    {
+                        device.Disconnect();
+                    }
                 }                
             }
             catch { }
