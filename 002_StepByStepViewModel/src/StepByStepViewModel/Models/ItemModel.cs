@@ -47,12 +47,15 @@ namespace StepByStepViewModel.Models
                 {
                     try
                     {
-                        var stream = new FileStream(IconSrc, FileMode.Open, FileAccess.Read);
-                        var image = new BitmapImage();
-                        image.BeginInit();
-                        image.StreamSource = stream;
-                        image.EndInit();
-                        return image;
+                        using (var stream = new FileStream(IconSrc, FileMode.Open, FileAccess.Read))
+                        {
+                            var image = new BitmapImage();
+                            image.BeginInit();
+                            image.CacheOption = BitmapCacheOption.OnLoad;
+                            image.StreamSource = stream;
+                            image.EndInit();
+                            return image;
+                        }
                     }
                     catch
                     {
