@@ -7,18 +7,18 @@ namespace StepByStepViewModel.Controls
 {
     public class MultipleChoiceListViewModel<TSelectable> : PropertyNotifier where TSelectable : ISelectable
     {
-        private bool _isMultiSelect;
+        private bool _isSingleSelect;
         private bool _isSelectAll;
 
         public bool IsSingleSelect
         {
             get
             {
-                return _isMultiSelect;
+                return _isSingleSelect;
             }
             set
             {
-                _isMultiSelect = value;
+                _isSingleSelect = value;
                 OnPropertyChanged(nameof(IsSingleSelect));
             }
         }

@@ -27,19 +27,19 @@ namespace StepByStepViewModel.Stepper
             Steps.Add(new StepItemViewModel(Steps) { Name = "File Details", IsNotCompleted = true });
         }
 
-        public void UpdateStepperStatus(List<IStep> steps, int CurrentPageIndex)
+        public void UpdateStepperStatus(List<IStep> steps, int currentPageIndex)
         {
             // update list to display currently active step and success/fail for previously finished steps
             foreach ((IStep step, int i) in steps.Select((x, i) => (x, i)))
             {
                 var observableStep = Steps[i];
                 observableStep.IsCollapsed = !step.IsStepVisible;
-                observableStep.IsSelected = CurrentPageIndex == i;
+                observableStep.IsSelected = currentPageIndex == i;
                 observableStep.IsCompleted = step.IsCompleted();
 
                 // If we go back in properties, all steps become completed, so steps after
                 // the current one are marked as not completed
-                if (i > CurrentPageIndex)
+                if (i > currentPageIndex)
                 {
                     observableStep.IsCompleted = false;
                 }

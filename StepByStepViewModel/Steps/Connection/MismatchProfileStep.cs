@@ -93,19 +93,19 @@ namespace StepByStepViewModel.Steps.Connection
            
         }
 
-        private DeviceProfile deviceModel;
+        private DeviceProfile selectedProfile;
 
         public DeviceProfile SelectedProfile
         {
-            get { return deviceModel; }
+            get { return selectedProfile; }
             set
             {
                 if (value == null)
                 {
                     return;
                 }
-                deviceModel = value;
-                NextCommand = TargetProfile.Guid.Equals(deviceModel.Guid) ? ContinueCommand : ReviewProfileCommand;
+                selectedProfile = value;
+                NextCommand = TargetProfile.Guid.Equals(selectedProfile.Guid) ? ContinueCommand : ReviewProfileCommand;
                 OnPropertyChanged("NextCommand");
                 OnPropertyChanged("SelectedProfile");
             }

@@ -11,7 +11,7 @@ namespace StepByStepViewModel.Steps.Python
         private PythonScriptOrderStep _pythonOrderStep;
         private bool _selected;
         private uint _internalIndex;
-        private uint _scriptOrderIndex;
+        private uint _scriptOrderNumber;
         private bool _upButtonEnabled;
         private bool _downButtonEnabled;
         private bool _separatorLineEnabled;
@@ -88,12 +88,12 @@ namespace StepByStepViewModel.Steps.Python
 
         public uint ScriptOrderNumber
         {
-            get { return _scriptOrderIndex; }
+            get { return _scriptOrderNumber; }
             set
             {
-                if (Equals(value, _scriptOrderIndex)) return;
+                if (Equals(value, _scriptOrderNumber)) return;
 
-                _scriptOrderIndex = value;
+                _scriptOrderNumber = value;
                 OnPropertyChanged("ScriptOrderNumber");
             }
         }

@@ -59,7 +59,7 @@ namespace StepByStepViewModel.Steps.Python
         {
             var path = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             string pathLegacy = Path.Combine(path, "Python Scripts");
-            string path2 = Path.Combine(path, "XRY Python Scripts");
+            string pathXry = Path.Combine(path, "XRY Python Scripts");
 
             if (Directory.Exists(pathLegacy))
             {
@@ -77,9 +77,9 @@ namespace StepByStepViewModel.Steps.Python
                 }
             }
 
-            if (Directory.Exists(path2))
+            if (Directory.Exists(pathXry))
             {
-                foreach (var file in Directory.GetFiles(path2, "*.py"))
+                foreach (var file in Directory.GetFiles(pathXry, "*.py"))
                 {
                     string pythonFileDescription = ReadPythonDescriptionField(file);
 
