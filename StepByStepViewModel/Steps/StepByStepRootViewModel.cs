@@ -216,7 +216,7 @@ namespace StepByStepViewModel.Steps
                 }
 
                 OnEnterStep(value);
-                _appNavigation.OnPageEntered((IXryPage)value);
+                _appNavigation.OnPageEntered(value);
                 OnPropertyChanged(nameof(CurrentStep));
             }
         }
@@ -252,7 +252,7 @@ namespace StepByStepViewModel.Steps
         {
             if (CurrentStep is INavigationHost host && host.BackCommand != null)
             {
-                ((RelayCommand)host.BackCommand).Execute(null);
+                host.BackCommand.Execute(null);
                 return true;
             }
 

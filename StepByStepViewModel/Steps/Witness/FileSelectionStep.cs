@@ -127,7 +127,7 @@ namespace StepByStepViewModel.Steps.Witness
         {
             if (item is FolderPathModel)
             {
-                await SetCurrentFolderAsync((FolderPathModel)item);
+                await SetCurrentFolderAsync(item);
             }
             else if (item is FilePathModel file)
             {
@@ -149,7 +149,7 @@ namespace StepByStepViewModel.Steps.Witness
         {
             if (item is FolderPathModel)
             {
-                await SetCurrentFolderAsync((FolderPathModel)item);
+                await SetCurrentFolderAsync(item);
             }
             else if (item is FilePathModel file)
             {
@@ -809,7 +809,7 @@ namespace StepByStepViewModel.Steps.Witness
 
         private string GetFullItemPath(PathModel item)
         {
-            string result = Path.GetTempPath() + "SOLTATEC\\XRY\\FileSelectionData";
+            string result = GetFileSelectionDataFolder();
 
             try
             {
